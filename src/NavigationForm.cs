@@ -134,6 +134,7 @@ namespace Lornevia.ShipAndEnvironmentData.Navigation
         private StringParameterProxy headingPort = new GUIStringParameter();
         private GUIStringParameter positionTalkerID = new GUIStringParameter();
         private GUIStringParameter headingTalkerID = new GUIStringParameter();
+        private GUIStringParameter speedTalkerID = new GUIStringParameter();
 
         /// <summary>
         /// Protocol parameter that records which port it belongs to, so isPortChangeOK can match
@@ -621,6 +622,17 @@ namespace Lornevia.ShipAndEnvironmentData.Navigation
             return 0;
         }
 
+        /// <summary>
+        /// Takes the host's services and reads the parameters from its parameter server.
+        /// </summary>
+        public void Initialize(Lornevia.CommonAndInterfaces.Interop.ComponentManagement.IComponentIntegrator pIntegrator)
+        {
+            this.integrator = pIntegrator;
+            this.ParameterServer = pIntegrator.ParameterServer;
+            this.helpManager = pIntegrator.HelpMgr;
+            InitializeParameters(this.ParameterServer);
+        }
+
         #region PersistState.IPersistState Memebers
         /// <summary>
         /// Keeps the storage for Activate and the Closing handler. Only Top and Left are read; the
@@ -712,6 +724,7 @@ namespace Lornevia.ShipAndEnvironmentData.Navigation
 
             paramSet.Add(positionTalkerID.Initialize(sensorsName + PositionSensorString + "/" + TalkerIDString));
             paramSet.Add(headingTalkerID.Initialize(sensorsName + HeadingSensorString + "/" + TalkerIDString));
+            paramSet.Add(speedTalkerID.Initialize(sensorsName + SpeedSensorString + "/" + TalkerIDString));
 
             paramSet.Add(availableSensors.Initialize("SensorIOControl/AvailableSensors"));
             paramSet.Add(distancePortOwnship.Initialize("OwnShip/VesselDistancePort")); // Only used in the local (ER60) server
@@ -733,6 +746,7 @@ namespace Lornevia.ShipAndEnvironmentData.Navigation
             this.manualSpeed.Attach(this.checkBoxManualSpeed);
             this.positionTalkerID.Attach(this.textBoxTalkerIDPosition);
             this.headingTalkerID.Attach(this.textBoxHeadingTalker);
+            this.speedTalkerID.Attach(this.textBoxTalkerIDSpeed);
 
             this.speed.scaleFactor = 1.9438444924406m;
 
