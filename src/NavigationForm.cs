@@ -688,11 +688,13 @@ namespace Lornevia.ShipAndEnvironmentData.Navigation
             {
                 SerialPortSetupForm spsf = new SerialPortSetupForm(sPort, this.serverApplicationPrefix, this.integrator);
                 spsf.ShowDialog();
+                spsf.Dispose();
             }
             else if (sPort.StartsWith("Lan"))
             {
                 LanPortSetupForm psf = new LanPortSetupForm(sPort, this.serverApplicationPrefix, this.integrator, true, false, null);
                 psf.ShowDialog();
+                psf.Dispose();
             }
             else
                 MessageBox.Show("Invalid Port", sPort);
@@ -908,8 +910,10 @@ namespace Lornevia.ShipAndEnvironmentData.Navigation
                 comboBoxDistanceSource.Items.Add("Hardware pulse");
             }
             // The enum value is used as the index: None 0, Speed 1, Datagram 2, Hardware 3.
-            // "Hardware pulse" is listed only outside playback, so index 3 exists only then.
-            comboBoxDistanceSource.SelectedIndex = (int)this.currentDistanceSourceMode;
+            // "Hardware pulse" is listed only outside playback, so in playback Hardware mode
+            // selects nothing and the mode is kept.
+            int index = (int)this.currentDistanceSourceMode;
+            comboBoxDistanceSource.SelectedIndex = (index < comboBoxDistanceSource.Items.Count) ? index : -1;
         }
 
         /// <summary>
@@ -1032,7 +1036,7 @@ namespace Lornevia.ShipAndEnvironmentData.Navigation
                 if (theValue.CompareTo("Hardware") == 0)
                 {
                     this.currentDistanceSourceMode = DistanceSourceMode.Hardware;
-                    this.comboBoxDistanceSource.SelectedIndex = 3;
+                    this.comboBoxDistanceSource.SelectedIndex = (this.comboBoxDistanceSource.Items.Count > 3) ? 3 : -1;
                 }
                 else if (theValue.CompareTo("SensorInput") == 0)
                 {
@@ -1098,8 +1102,8 @@ namespace Lornevia.ShipAndEnvironmentData.Navigation
                     foreach (string com in this.availablePortsList)
                     {
                         // "eplay" matches both "Replay" and "replay". Such ports are listed only
-                        // while the playback bit is set.
-                        if (com.Contains("eplay") == false || (operationMode.GetValue() & PlaybackModeBit) != 0)
+                        // while the playback bit is set. A port already listed is not added again.
+                        if ((com.Contains("eplay") == false || (operationMode.GetValue() & PlaybackModeBit) != 0) && this.comboBoxSpeedPort.FindStringExact(com) == -1)
                         {
                             this.comboBoxSpeedPort.Items.Add(com);
                             this.comboBoxPositionPort.Items.Add(com);

@@ -236,11 +236,18 @@ public class NavigationFormTests : IHelpMgr, IDisposable
     [Fact]
     public void PlaybackDisablesThePortsAndListsReplayPorts()
     {
-        Open("Local/OperationControl/OperationMode=33");
+        Open("Local/OperationControl/OperationMode=33", "Local/OwnShip/VesselDistanceSource=Hardware");
         Assert.False(Get<ComboBox>("comboBoxPositionPort").Enabled);
         Assert.False(Get<Button>("buttonSpeedSetup").Enabled);
         Assert.Contains("Replay1", Items("comboBoxHeadingPort"));
         Assert.DoesNotContain("Hardware pulse", Items("comboBoxDistanceSource"));
+        Assert.Equal(-1, Get<ComboBox>("comboBoxDistanceSource").SelectedIndex);
+
+        server.SetValue("Local/OperationControl/OperationMode", "1");
+        Assert.Equal("Hardware pulse", Get<ComboBox>("comboBoxDistanceSource").Text);
+        server.SetValue("Local/OperationControl/OperationMode", "33");
+        Assert.False(Get<ComboBox>("comboBoxPositionPort").Enabled);
+        Assert.Equal(-1, Get<ComboBox>("comboBoxDistanceSource").SelectedIndex);
     }
 
     [Fact]
