@@ -1,5 +1,4 @@
 using System;
-using System.Drawing.Imaging;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
@@ -1184,7 +1183,7 @@ namespace Lornevia.ShipAndEnvironmentData.Navigation
             }
             // A null value is dropped before marshalling, so installedTransceiversList keeps its
             // previous contents.
-            if ((object)args.parameterValue == null)
+            if (args.parameterValue == null)
             {
                 return;
             }
