@@ -1552,7 +1552,6 @@ namespace Lornevia.ShipAndEnvironmentData.Navigation
                     {
                         string psn = "SensorIOControl/HWPortManager/" + this.distancePort.GetValue() + "/";
                         this.paramSet.SetStr(psn + ProtocolString, "Nmea");
-                        psn = "SensorIOControl/Sensors/" + DistanceSensorString + "/";
                     }
                     else
                     {
