@@ -632,7 +632,7 @@ namespace Lornevia.ShipAndEnvironmentData.Navigation
             InitializeParameters(this.ParameterServer);
         }
 
-        #region PersistState.IPersistState Memebers
+        #region PersistState.IPersistState Members
         /// <summary>
         /// Keeps the storage for Activate and the Closing handler. Only Top and Left are read; the
         /// size stays as the fixed-border designer layout set it.
